@@ -46,7 +46,7 @@ namespace LorreVel.Shell
             {
                 // A failed recheck reopens the licence window, and its result again goes to
                 // InitializeThis, which calls base.InitializeModules once more.
-                if ((await licenseManager.CheckMachineForLicenseAsync(Properties.Settings.Default.LicenseFilePath)) == false)
+                if ((await licenseManager.CheckMachineForLicenseAsync(LorreVel.Shell.Properties.Settings.Default.LicenseFilePath)) == false)
                 {
                     dialogService.ShowDialog("LicenseWindow", new DialogParameters(), this.InitializeThis);
                 }
