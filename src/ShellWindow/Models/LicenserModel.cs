@@ -13,10 +13,10 @@ namespace LorreVel.ShellWindow.Models
         //-------------------------------------------------
         public LicenserModel(string part1, string part2, string part3, string part4)
         {
-            this.p1 = part1;
-            this.p2 = part2;
-            this.p3 = part3;
-            this.p4 = part4;
+            this.trialPart1 = part1;
+            this.trialPart2 = part2;
+            this.trialPart3 = part3;
+            this.trialPart4 = part4;
         }
 
         public LicenserModel()
@@ -67,22 +67,22 @@ namespace LorreVel.ShellWindow.Models
         {
             // Goes through the setters so bound views are notified. After the parameterless
             // constructor, every part becomes null.
-            this.Part1 = this.p1;
-            this.Part2 = this.p2;
-            this.Part3 = this.p3;
-            this.Part4 = this.p4;
+            this.Part1 = this.trialPart1;
+            this.Part2 = this.trialPart2;
+            this.Part3 = this.trialPart3;
+            this.Part4 = this.trialPart4;
 
         }
 
-        // Properies
+        // Fields
         private string part1;
         private string part2;
         private string part3;
         private string part4;
 
-        private string p1;
-        private string p2;
-        private string p3;
-        private string p4;
+        private string trialPart1;
+        private string trialPart2;
+        private string trialPart3;
+        private string trialPart4;
     }
 }
